@@ -17,7 +17,7 @@ public class ColoredUI : MonoBehaviour {
 		RefreshColor ();
 	}
 
-	void OnEnabled () {
+	void OnEnable () {
 		RefreshColor ();
 	}
 

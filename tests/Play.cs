@@ -27,5 +27,31 @@ public static class Play
         return Scene.Load();
     }
 
-    public static void Frames(int n) => Engine.Frames(n);
+    /// <summary>Launches, lets setup set inspector values, then taps start.</summary>
+    public static Scene Round(Action<Scene> setup = null, int seed = 1)
+    {
+        var s = Launch(seed);
+        setup?.Invoke(s);
+        s.Click("btn_start");
+        return s;
+    }
+
+    /// <summary>Runs frames until the condition holds; false if it never did within max frames.</summary>
+    public static bool Until(Func<bool> condition, int max = 3000)
+    {
+        for (int i = 0; i < max; i++)
+        {
+            if (condition()) return true;
+            Engine.Frame();
+        }
+        return condition();
+    }
+
+    /// <summary>No spines, barriers or coins: a clear fall.</summary>
+    public static void Empty(Scene s)
+    {
+        s.Spawner.SpineProbability = 0;
+        s.Spawner.BarrierProbability = 0;
+        s.Spawner.CoinSpawnProbability = 0;
+    }
 }
