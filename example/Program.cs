@@ -28,9 +28,9 @@ while ((line = Console.ReadLine()) != null)
             Engine.Frame();
             break;
         case "drag" when words.Length == 2 && float.TryParse(words[1], out var dx):
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < 10; i++)
             {
-                Engine.SetPointer(true, Input.mousePosition.x + dx / 5, Input.mousePosition.y);
+                Engine.SetPointer(true, Input.mousePosition.x + dx / 10, Input.mousePosition.y);
                 Engine.Frame();
             }
             break;

@@ -125,10 +125,6 @@ public class Scene
 
     void Build()
     {
-        var gcObj = new GameObject("GameController");
-        var menuObj = new GameObject("MenuController");
-        var adsObj = new GameObject("AdsController");
-        var nativeObj = new GameObject("NativeStuffController");
         Obj("SwipeManager").AddComponent<SwipeManager>();
 
         // Prefabs
@@ -223,13 +219,6 @@ public class Scene
             Collider(bg, 1, 1);
         }
 
-        // Controllers
-        Game = gcObj.AddComponent<GameController>();
-        Menu = menuObj.AddComponent<MenuController>();
-        Audio(menuObj, "click");
-        Ads = adsObj.AddComponent<AdsController>();
-        Native = nativeObj.AddComponent<NativeStuffController>();
-
         // UI
         var canvas = Ui("Canvas", null);
         var wrapper = Ui("wrapper_menu", canvas);
@@ -244,40 +233,40 @@ public class Scene
         var labelCoins = Label("labelCoinsCount", mainPanel, "0", true);
 
         var buttonsMain = Ui("panelButtonsMain", mainPanel);
-        Btn("btn_start", buttonsMain, Menu.OnStartGame);
-        var btnSkins = Btn("btn_skins", buttonsMain, Menu.ShowSkinsMenu);
-        Btn("btn_settings", buttonsMain, Menu.OnShowSettings);
-        Btn("btn_tutorial", buttonsMain, Menu.OnTutorialShow);
-        Btn("btn_leaderboard", buttonsMain, Native.OnGamecenterClick);
-        Btn("btn_rate", buttonsMain, Native.OnRateClick);
-        Btn("btn_facebook", buttonsMain, Native.OnFacebookClick);
-        Btn("btn_share", buttonsMain, Native.OnShareClick);
-        Btn("btn_noads", buttonsMain, Native.OnBuyNoadsClick);
-        Btn("btn_tuning", buttonsMain, Game.showSettings);
+        Btn("btn_start", buttonsMain, () => Menu.OnStartGame());
+        var btnSkins = Btn("btn_skins", buttonsMain, () => Menu.ShowSkinsMenu());
+        Btn("btn_settings", buttonsMain, () => Menu.OnShowSettings());
+        Btn("btn_tutorial", buttonsMain, () => Menu.OnTutorialShow());
+        Btn("btn_leaderboard", buttonsMain, () => Native.OnGamecenterClick());
+        Btn("btn_rate", buttonsMain, () => Native.OnRateClick());
+        Btn("btn_facebook", buttonsMain, () => Native.OnFacebookClick());
+        Btn("btn_share", buttonsMain, () => Native.OnShareClick());
+        Btn("btn_noads", buttonsMain, () => Native.OnBuyNoadsClick());
+        Btn("btn_tuning", buttonsMain, () => Game.showSettings());
 
         var buttonsGameover = Ui("panelButtonsGameover", mainPanel, 0, -262);
-        Btn("btn_restart", buttonsGameover, Menu.OnStartGame);
-        Btn("btn_home", buttonsGameover, Menu.ReturnToMainFromGameoverMenu);
-        Btn("btn_share_score", buttonsGameover, Native.OnShareClick);
-        Btn("btn_leaderboard_gameover", buttonsGameover, Native.OnGamecenterClick);
-        var btnRewarded = Btn("btn_rewarded_video", mainPanel, Ads.OnShowRewardedVideo);
+        Btn("btn_restart", buttonsGameover, () => Menu.OnStartGame());
+        Btn("btn_home", buttonsGameover, () => Menu.ReturnToMainFromGameoverMenu());
+        Btn("btn_share_score", buttonsGameover, () => Native.OnShareClick());
+        Btn("btn_leaderboard_gameover", buttonsGameover, () => Native.OnGamecenterClick());
+        var btnRewarded = Btn("btn_rewarded_video", mainPanel, () => Ads.OnShowRewardedVideo());
 
         var skinsPanel = Ui("SkinsPanel", uiMain, 0, 800);
         var carousel = Ui("carousel", skinsPanel);
         Skins = carousel.gameObject.AddComponent<SkinsManager>();
-        var btnUnlock = Btn("btn_unlock", skinsPanel, Skins.OnUnlock);
+        var btnUnlock = Btn("btn_unlock", skinsPanel, () => Skins.OnUnlock());
         var progress = Label("progressLabel", skinsPanel, "", true);
-        Btn("btn_skins_back", skinsPanel, Menu.BackToMainMenuFromSkins);
-        Btn("btn_skins_play", skinsPanel, Menu.OnStartGame);
-        Btn("btn_dev_reset", skinsPanel, Skins.OnDevReset);
-        Btn("btn_dev_unlock_all", skinsPanel, Skins.OnDevUnlockAll);
+        Btn("btn_skins_back", skinsPanel, () => Menu.BackToMainMenuFromSkins());
+        Btn("btn_skins_play", skinsPanel, () => Menu.OnStartGame());
+        Btn("btn_dev_reset", skinsPanel, () => Skins.OnDevReset());
+        Btn("btn_dev_unlock_all", skinsPanel, () => Skins.OnDevUnlockAll());
         var effect = Obj("unlockEffect", skinsPanel.transform);
         effect.AddComponent<SkeletonAnimation>().AnimationName = "Effect";
         effect.SetActive(false);
 
         var tutorial = Ui("wrapperTutorial", uiMain);
         Label("labelTutorial", tutorial, "Hold to fall faster and smash barriers. Slip between the spines before the walls slam.");
-        Btn("btn_tutorial_close", tutorial, Menu.OnTutorialClose);
+        Btn("btn_tutorial_close", tutorial, () => Menu.OnTutorialClose());
 
         var reward = Ui("panelReward", uiMain);
         reward.gameObject.AddComponent<Image>();
@@ -287,8 +276,8 @@ public class Scene
 
         var ingame = Ui("ui_ingame", canvas);
         var labelIngameScore = Label("ui_labelScore", ingame, "0");
-        var btnPause = Btn("btn_pause", ingame, Menu.OnPause, false);
-        var btnRestart = Btn("btn_restart_round", ingame, Menu.OnStartGame);
+        var btnPause = Btn("btn_pause", ingame, () => Menu.OnPause(), false);
+        var btnRestart = Btn("btn_restart_round", ingame, () => Menu.OnStartGame());
 
         var pause = Ui("PausePanel", canvas);
         var pauseLeft = Ui("PauseLeftWall", pause, -450);
@@ -298,8 +287,8 @@ public class Scene
         var pauseTitle = Ui("PausePanelTitle", pause, -520, -90);
         pauseTitle.gameObject.AddComponent<Text>().text = "PAUSE";
         var pauseButtons = Ui("PausePanelButtons", pause, 520);
-        Btn("btn_resume", pauseButtons, Menu.OnResume);
-        Btn("btn_pause_home", pauseButtons, Menu.ShowMainMenu);
+        Btn("btn_resume", pauseButtons, () => Menu.OnResume());
+        Btn("btn_pause_home", pauseButtons, () => Menu.ShowMainMenu());
 
         var settings = Ui("SettingsPanel", canvas);
         var settingsLeft = Ui("SettingsLeftWall", settings, -225);
@@ -309,21 +298,28 @@ public class Scene
         var settingsTitle = Ui("SettingsPanelTitle", settings, -340, -120);
         settingsTitle.gameObject.AddComponent<Text>().text = "SETTINGS";
         var settingsButtons = Ui("SettingsPanelButtons", settings, 340, -5);
-        Btn("btn_sound", settingsButtons, Menu.OnSettingsSound);
-        Btn("btn_music", settingsButtons, Menu.OnSettingsMusic);
-        Btn("btn_settings_close", settingsButtons, Menu.OnCloseSettings);
-        Btn("btn_heyzap_test", settingsButtons, Menu.OnNoads);
-        Btn("btn_restore", settingsButtons, Native.OnRestorePurchasesClick);
+        Btn("btn_sound", settingsButtons, () => Menu.OnSettingsSound());
+        Btn("btn_music", settingsButtons, () => Menu.OnSettingsMusic());
+        Btn("btn_settings_close", settingsButtons, () => Menu.OnCloseSettings());
+        Btn("btn_heyzap_test", settingsButtons, () => Menu.OnNoads());
+        Btn("btn_restore", settingsButtons, () => Native.OnRestorePurchasesClick());
 
         var tuning = Ui("TuningPanel", canvas);
         foreach (var field in new[] { "speed", "turbo", "spine_prob", "barrier_prob", "coin_prob", "start_distance",
             "spines_in_row", "slide_speed", "slide_delay", "diff_inc_delay", "diff_dec_dist", "diff_dec_dist_min",
             "diff_dec_slide_delay", "diff_dec_slide_delay_min", "moving_barrier_prob", "moving_barrier_speed" })
             Ui("ed_" + field, tuning).gameObject.AddComponent<InputField>();
-        Btn("btn_tuning_apply", tuning, Game.applySettings, false);
-        Btn("btn_tuning_save", tuning, Game.saveSettings, false);
-        Btn("btn_tuning_load", tuning, Game.loadSettings, false);
-        Btn("btn_tuning_close", tuning, Game.closeSettingsPanel, false);
+        Btn("btn_tuning_apply", tuning, () => Game.applySettings(), false);
+        Btn("btn_tuning_save", tuning, () => Game.saveSettings(), false);
+        Btn("btn_tuning_load", tuning, () => Game.loadSettings(), false);
+        Btn("btn_tuning_close", tuning, () => Game.closeSettingsPanel(), false);
+
+        // Controllers, after the UI: the carousel starts before the menu hides its panel.
+        Game = Obj("GameController").AddComponent<GameController>();
+        Menu = Obj("MenuController").AddComponent<MenuController>();
+        Audio(Menu.gameObject, "click");
+        Ads = Obj("AdsController").AddComponent<AdsController>();
+        Native = Obj("NativeStuffController").AddComponent<NativeStuffController>();
 
         // Inspector values
         Game.menuController = Menu;

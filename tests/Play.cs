@@ -20,8 +20,11 @@ public static class Play
 
     public static Scene Launch(int seed = 1, bool freshInstall = true)
     {
-        if (freshInstall) PlayerPrefs.DeleteAll();
-        File.Delete(SettingsFile);
+        if (freshInstall)
+        {
+            PlayerPrefs.DeleteAll();
+            File.Delete(SettingsFile);
+        }
         UnityEngine.Random.InitState(seed);
         Printed.GetStringBuilder().Clear();
         return Scene.Load();
