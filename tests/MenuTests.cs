@@ -8,19 +8,11 @@ public class MenuTests
 {
     static bool Shown(string name) => GameObject.Find(name) != null;
 
-    static void Die(Scene s)
-    {
-        var p = s.Game.Player;
-        Assert.True(Play.Until(() => !p.isAlive));
-        Assert.True(Play.Until(() => s.Menu.titleGameover.gameObject.activeInHierarchy));
-        Engine.Frames(40);
-    }
-
     [Fact]
     public void GameOverMenuGoesHomeOrStartsAgainAndOffersTheVideoWhenDue()
     {
         var s = Play.Round(seed: 2);
-        Die(s);
+        Play.UntilGameOver(s);
         Assert.Equal(Vector2.zero.ToString(), s.Menu.wrapper_menu.anchoredPosition.ToString());
         Assert.Equal(PlayerPrefs.GetInt("highScore").ToString(), s.Menu.labelHighScore.text);
         Assert.False(Shown("btn_rewarded_video"));
@@ -31,7 +23,7 @@ public class MenuTests
         Assert.False(Shown("btn_home") || Shown("titleGameover"));
 
         s.Click("btn_start");
-        Die(s);
+        Play.UntilGameOver(s);
         Assert.True(Shown("btn_rewarded_video"));
         s.Click("btn_restart");
         Assert.True(s.Game.Player.isAlive);

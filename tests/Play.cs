@@ -50,6 +50,15 @@ public static class Play
         return condition();
     }
 
+    /// <summary>Runs until the player has died and the game over menu has slid in.</summary>
+    public static void UntilGameOver(Scene s)
+    {
+        var p = s.Game.Player;
+        Assert.True(Until(() => !p.isAlive));
+        Assert.True(Until(() => s.Menu.titleGameover.gameObject.activeInHierarchy));
+        Engine.Frames(40);
+    }
+
     /// <summary>No spines, barriers or coins: a clear fall.</summary>
     public static void Empty(Scene s)
     {

@@ -12,10 +12,7 @@ public class ServicesTests
     static void PlayAGame(Scene s)
     {
         if (!s.Click("btn_restart")) s.Click("btn_start");
-        var p = s.Game.Player;
-        Assert.True(Play.Until(() => !p.isAlive));
-        Assert.True(Play.Until(() => s.Menu.titleGameover.gameObject.activeInHierarchy));
-        Engine.Frames(40);
+        Play.UntilGameOver(s);
     }
 
     [Fact]
@@ -150,9 +147,7 @@ public class ServicesTests
     public void ShareSendsTheScoreWithAScreenshotAndTheLinksOpen()
     {
         var s = Play.Round(seed: 2);
-        var p = s.Game.Player;
-        Assert.True(Play.Until(() => !p.isAlive));
-        Assert.True(Play.Until(() => s.Menu.titleGameover.gameObject.activeInHierarchy));
+        Play.UntilGameOver(s);
         s.Click("btn_share_score");
         Assert.Contains("Share: Share: Wow! I Just Scored " + GameController.Score + " in " + s.Native.StoreURL + " [screenshot 720x1280]", Printed);
 

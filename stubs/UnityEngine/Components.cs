@@ -105,10 +105,9 @@ namespace UnityEngine
         public float startLifetime = 1;
         public bool enableEmission = true;
         [NonSerialized] public bool isPlaying;
-        [NonSerialized] public int particleCount;
 
-        public void Play() { isPlaying = true; particleCount = (int)Math.Max(1, emissionRate); }
-        public void Clear() => particleCount = 0;
+        public void Play() => isPlaying = true;
+        public void Clear() { }
     }
 
     public class AudioClip : Object
@@ -121,12 +120,10 @@ namespace UnityEngine
         public AudioClip clip;
         public bool mute;
         [NonSerialized] public bool isPlaying;
-        /// <summary>The last clip started, by Play or PlayOneShot.</summary>
-        [NonSerialized] public AudioClip lastPlayed;
 
-        public void Play() { isPlaying = true; lastPlayed = clip; }
+        public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
-        public void PlayOneShot(AudioClip oneShot) => lastPlayed = oneShot;
+        public void PlayOneShot(AudioClip oneShot) { }
     }
 
     public enum TextureFormat { RGB24 }
