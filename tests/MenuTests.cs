@@ -142,7 +142,7 @@ public class MenuTests
         var rect = s.Skins.GetComponent<RectTransform>();
         Assert.Equal(1, s.Skins.SelectedIndex);
         Assert.Equal(-192, rect.anchoredPosition.x, 1);
-        Assert.Equal(0, GameObject.Find("btn_start") ? 1 : 0);
+        Assert.False(Shown("btn_start"));
         Assert.Equal("10 / 50", s.Skins.progressLabel.text);
         Assert.False(Shown("btn_unlock"));
 
