@@ -428,14 +428,35 @@ public class Scene
         return true;
     }
 
-    /// <summary>Each active text, each active button, and the player.</summary>
+    /// <summary>
+    /// Each active text and input field, each active button (with its sprite), the skins carousel
+    /// while on screen, the player, and the world in the camera's view.
+    /// </summary>
     public string Show()
     {
         var sb = new StringBuilder();
         foreach (var t in UnityEngine.Object.FindObjectsOfType<Text>()) sb.AppendLine(t.name + ": " + t.text);
-        sb.AppendLine("buttons: " + string.Join(" ", UnityEngine.Object.FindObjectsOfType<Button>().Select(b => b.name)));
+        foreach (var f in UnityEngine.Object.FindObjectsOfType<InputField>()) sb.AppendLine(f.name + ": " + f.text);
+        sb.AppendLine("buttons: " + string.Join(" ", UnityEngine.Object.FindObjectsOfType<Button>()
+            .Select(b => b.image?.sprite is { } sprite ? b.name + "(" + sprite.name + ")" : b.name)));
+        if (Skins.gameObject.activeInHierarchy)
+            sb.AppendLine("skins: " + string.Join(" ", Skins.GetComponentsInChildren<Player>().Select((s, i) =>
+                (i == Skins.SelectedIndex ? "[" + SkinName(s) + "]" : SkinName(s))
+                + (s.GetComponent<Renderer>().material.GetFloat("_TextureFade") > 0 ? "(greyed)" : ""))));
         var p = Game.Player;
-        sb.AppendLine(p ? "player: " + p.transform.position + (p.isAlive ? " alive" : " dead") : "player: none");
+        sb.AppendLine(p ? "player: " + SkinName(p) + " " + p.transform.position + (p.isAlive ? " alive" : " dead") : "player: none");
+
+        sb.AppendLine("walls: " + Game.LeftWall.transform.position.x.ToString("0.00") + " " + Game.RightWall.transform.position.x.ToString("0.00")
+            + " " + Game.LeftWall.GetComponent<Renderer>().sharedMaterial.color);
+        var view = Camera.transform.position.y;
+        foreach (var (kind, tags) in new[] { ("spines", new[] { "LeftSpine", "RightSpine" }), ("checkpoints", new[] { "CheckPoints" }),
+            ("coins", new[] { "Gem" }), ("barriers", new[] { "Barrier" }) })
+            sb.AppendLine(kind + ": " + string.Join(" ", tags.SelectMany(GameObject.FindGameObjectsWithTag)
+                .Where(g => Math.Abs(g.transform.position.y - view) <= Camera.orthographicSize)
+                .Select(g => (Vector2)g.transform.position + (g.GetComponent<Renderer>() is { enabled: false } ? " smashed" : ""))));
         return sb.ToString();
     }
+
+    /// <summary>A skin's name: its material is named after its prefab.</summary>
+    static string SkinName(Player p) => p.GetComponent<Renderer>().sharedMaterial.name;
 }
