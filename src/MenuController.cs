@@ -628,6 +628,7 @@ public class MenuController : MonoBehaviour
 		}
 		
 		HideAllOpenedNonMainMenus ();
+		isMenuShowing = false;
 		isMenuHiding = true;
 		PausePanel.SetActive(false);
 		gameController.RestartGame();

@@ -32,6 +32,19 @@ public class MenuTests
     }
 
     [Fact]
+    public void RestartWhileTheGameOverMenuSlidesInHidesItAndTheNextDeathBringsItBack()
+    {
+        var s = Play.Round(seed: 2);
+        Assert.True(Play.Until(() => Shown("btn_restart")));
+        Engine.Frames(5);
+        s.Click("btn_restart");
+        Engine.Frames(40);
+        Assert.True(Shown("btn_pause") && Shown("ui_labelScore") && !Shown("titleGameover"));
+        Play.UntilGameOver(s);
+        Assert.Equal(Vector2.zero.ToString(), s.Menu.wrapper_menu.anchoredPosition.ToString());
+    }
+
+    [Fact]
     public void PauseStopsTheGameAndResumeOrBackGoesOnOnlyOnceTheWallsAreOut()
     {
         var s = Play.Round(Play.Empty);
