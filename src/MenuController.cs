@@ -657,6 +657,7 @@ public class MenuController : MonoBehaviour
 		}
 
 		HideAllOpenedNonMainMenus ();
+		isMenuHiding = false;
 		isMenuShowing = true;
 		
 		ui_ingame.SetActive(false);

@@ -42,6 +42,12 @@ public class MenuTests
         Assert.True(Shown("btn_pause") && Shown("ui_labelScore") && !Shown("titleGameover"));
         Play.UntilGameOver(s);
         Assert.Equal(Vector2.zero.ToString(), s.Menu.wrapper_menu.anchoredPosition.ToString());
+
+        s.Click("btn_restart");
+        Engine.Frame();
+        s.Game.Player.Die();
+        Play.UntilGameOver(s);
+        Assert.True(Shown("titleGameover") && !Shown("btn_pause"));
     }
 
     [Fact]
