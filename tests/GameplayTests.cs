@@ -47,6 +47,8 @@ public class GameplayTests
         var body = p.GetComponent<Rigidbody2D>();
         var anim = p.GetComponent<SkeletonAnimation>();
         Assert.True(Play.Until(() => body.velocity.y >= -p.speed));
+        var bg = p.GetComponentInChildren<ScrollingBG>().GetComponent<Renderer>().material;
+        float scrolled = bg.mainTextureOffset.y;
 
         Engine.SetPointer(true);
         Engine.Frame();
@@ -56,8 +58,7 @@ public class GameplayTests
         Assert.Equal(2, anim.timeScale);
         var audio = p.GetComponent<AudioSource>();
         Assert.True(audio.isPlaying && audio.clip.name.StartsWith("turbo"));
-        var scrolled = p.GetComponentInChildren<ScrollingBG>().GetComponent<Renderer>().material.mainTextureOffset.y;
-        Assert.Equal(Mathf.Repeat(-Time.time * p.turboSpeed / 12f, 1), scrolled, 4);
+        Assert.Equal(Mathf.Repeat(scrolled - Time.deltaTime * p.turboSpeed / 12f, 1), bg.mainTextureOffset.y, 4);
 
         Engine.SetPointer(false);
         Engine.Frame();
