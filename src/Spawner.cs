@@ -66,6 +66,8 @@ public class Spawner : MonoBehaviour {
 	}
 	
 	void spawnBarrier() {
+		// One roll per spine row: a failed roll is not tried again before the next row.
+		barrierSpawned = true;
 		if (Random.value > BarrierProbability)
 			return;
 		
@@ -77,7 +79,6 @@ public class Spawner : MonoBehaviour {
 			Instantiate(Barrier, pos, Quaternion.identity);
 		}
 		
-		barrierSpawned = true;
 		// Pushing both last-spawn marks below the barrier makes the next spine row keep its
 		// distance from the barrier too.
 		lastSpawnedYLeft -= barrierheight + 0.1f; // +gap

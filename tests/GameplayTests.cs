@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -218,7 +219,14 @@ public class GameplayTests
         var s = Play.Round();
         var p = s.Game.Player;
         Untouchable(s);
-        Engine.Frames(1500);
+        var barriers = new HashSet<GameObject>();
+        var rows = new HashSet<GameObject>();
+        for (int i = 0; i < 1500; i++, Engine.Frame())
+        {
+            barriers.UnionWith(Tagged("Barrier"));
+            rows.UnionWith(Tagged("LeftSpine"));
+        }
+        Assert.InRange(barriers.Count, 1, rows.Count / 2);
         Assert.True(p != null && Y(p) < -60);
         var spines = Tagged("LeftSpine");
         Assert.Contains(spines, o => o.transform.position.y < Y(p) - 5);
