@@ -21,9 +21,9 @@ public class Follower : MonoBehaviour {
 		if (!centredX) {
 			x = transform.position.x;
 		} else {
-			// Centred mode pins x to world zero, with offset.x still added.
-			x = 0;
+			// Centred mode pins x to world zero, with offset.x added.
+			x = offset.x;
 		}
-		transform.position = new Vector3 (x+offset.x, player.gameObject.transform.position.y+offset.y, transform.position.z);
+		transform.position = new Vector3 (x, player.gameObject.transform.position.y+offset.y, transform.position.z);
 	}
 }

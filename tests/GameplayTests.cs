@@ -21,6 +21,7 @@ public class GameplayTests
         var oldSpines = Tagged("LeftSpine");
         Assert.NotEmpty(oldSpines);
         GameSettings._.speed = 4;
+        s.Spawner.GetComponent<Follower>().offset = new Vector2(1, -16);
 
         s.Click("btn_restart");
         Assert.All(oldSpines, o => Assert.True(o == null));
@@ -37,6 +38,9 @@ public class GameplayTests
         Assert.Equal(-11, Y(s.Spawner), 2);
         Assert.True(Play.Until(() => Y(p) < 4));
         Assert.Equal(Y(p) - 16, Y(s.Spawner), 2);
+        float x = s.Spawner.transform.position.x;
+        Engine.Frames(10);
+        Assert.Equal(x, s.Spawner.transform.position.x);
         Assert.Empty(Engine.Errors);
     }
 
