@@ -36,9 +36,11 @@ public class CameraShake : MonoBehaviour
 		{
 			camTransform.localPosition = originalPos + Random.insideUnitSphere * shakeAmount;
 
-			// With decreaseFactor 1 and Duration 0.5 the shake lasts about half a second; the
-			// camera is not moved back afterwards.
+			// With decreaseFactor 1 and Duration 0.5 the shake lasts about half a second; then the
+			// camera goes back to its rest position.
 			shake -= Time.deltaTime * decreaseFactor;
+			if (shake <= 0)
+				camTransform.localPosition = originalPos;
 		}
 		else
 		{

@@ -263,6 +263,8 @@ public class GameplayTests
         Engine.Frame();
         Assert.NotEqual(rest.ToString(), s.Camera.transform.position.ToString());
         Assert.All(cleared, o => Assert.True(o == null));
+        Engine.Frames(30);
+        Assert.True(s.Camera.transform.position.x == 0 && s.Camera.transform.position.z == -10);
         Assert.True(Play.Until(() => s.Menu.titleGameover.gameObject.activeInHierarchy));
         Assert.Equal(GameController.Score.ToString(), s.Menu.labelScore.text);
 
