@@ -552,9 +552,9 @@ public class GameController : MonoBehaviour {
             }
             RightWall.transform.position += new Vector3(-WallsSlideSpeed, 0, 0);
             currentMovedLengthLeft -= WallsSlideSpeed;
-            // The sound fires once the remaining length reaches 1, which can be a tick or more
-            // before the walls stop, so the clip lines up with the impact.
-            if(currentMovedLengthLeft <= 1){
+            // The sound fires once, on the tick the remaining length reaches 1, which can be a tick
+            // or more before the walls stop, so the clip lines up with the impact.
+            if(currentMovedLengthLeft <= 1 && currentMovedLengthLeft + WallsSlideSpeed > 1){
                 playCollapsedSound();
             }
             if (currentMovedLengthLeft <= 0)

@@ -67,8 +67,8 @@ public class GameSettings
 	}
 	public bool load()
 	{
+		Stream stream = null;
 		try{
-		Stream stream;
 		IFormatter formatter = new BinaryFormatter ();
 		formatter.Binder = new SettingsBinder ();
 			stream = new FileStream (filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
@@ -79,6 +79,8 @@ public class GameSettings
 		}
 		catch(Exception e)
 		{
+			if (stream != null)
+				stream.Close ();
 			Debug.Log (e.Message);
 			return false;
 		}
